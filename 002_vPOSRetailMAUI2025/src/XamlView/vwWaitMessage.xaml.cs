@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Messaging.Messages;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Dispatching;
 using System;
-using vPOSRetailLibrary.Core;
 using vPOSRetailMAUI2025.Services;
 
 namespace vPOSRetailMAUI2025.XamlView

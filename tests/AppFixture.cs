@@ -1,0 +1,58 @@
+using System.Diagnostics;
+using System.Text;
+using Microsoft.Maui.Dispatching;
+using vPOSRetailMAUI2025;
+using vPOSRetailMAUI2025.Stubs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace vPOSRetail.Tests
+{
+    /// <summary>
+    /// The app as the platform starts it, with the printer pty and the bridge folder in the tests'
+    /// working folder; the tests share that folder and run one at a time.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        public readonly Window Window;
+        public bool Terminated;
+
+        public AppFixture()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            DispatcherProvider.SetCurrent(new StubDispatcher());
+            var mauiApp = MauiProgram.CreateMauiApp();
+            var app = (Application)mauiApp.Services.GetRequiredService<IApplication>();
+            app.Handler = new StubApplicationHandler(() => Terminated = true);
+            Window = (Window)((IApplication)app).CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+        }
+
+        public MainPage Page => (MainPage)Window.Page!;
+
+        public static void WaitFor(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Presses the button with this text, as the platform does on a click.</summary>
+        public static void Press(Element root, string text)
+        {
+            lock (StubDispatcher.Gate)
+                Tree(root).OfType<Button>().Single(b => b.Text == text).SendClicked();
+        }
+
+        public static IEnumerable<Element> Tree(Element element) =>
+            new[] { element }.Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Tree));
+
+        public void Dispose() { }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppFixture> { }
+}
