@@ -17,10 +17,17 @@ namespace vPOSRetail.Tests
     {
         public readonly Window Window;
         public bool Terminated;
+        private readonly Process _printer;
 
         public AppFixture()
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var stubs = Path.GetFullPath("../../../../stubs");
+            Process.Start(Path.Combine(stubs, "ctbc.sh"))!.WaitForExit();
+            File.Delete("COM1");
+            _printer = Process.Start(Path.Combine(stubs, "printer.sh"))!;
+            WaitFor(() => File.Exists("COM1"));
+
             DispatcherProvider.SetCurrent(new StubDispatcher());
             var mauiApp = MauiProgram.CreateMauiApp();
             var app = (Application)mauiApp.Services.GetRequiredService<IApplication>();
@@ -50,7 +57,7 @@ namespace vPOSRetail.Tests
         public static IEnumerable<Element> Tree(Element element) =>
             new[] { element }.Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Tree));
 
-        public void Dispose() { }
+        public void Dispose() => _printer.Kill(true);
     }
 
     [CollectionDefinition("app")]
