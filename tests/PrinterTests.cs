@@ -63,7 +63,7 @@ namespace vPOSRetail.Tests
         }
 
         [Fact]
-        public void PastFifteenLinesANewPageStarts()
+        public void PastFifteenLinesANewPageStartsWithItsNumber()
         {
             using var invoice = NewInvoice();
             for (int i = 0; i < 17; i++)
@@ -75,6 +75,8 @@ namespace vPOSRetail.Tests
             Assert.Equal("\x1b\x1bVB", lines[next + 1]);
             Assert.Equal(2, lines.Skip(next).Count(l => l.Contains("x1   $100T")));
             Assert.Single(lines, l => l.Contains("接下頁"));
+            Assert.Single(lines.Take(next), l => l.Contains("機:01 頁:1共2"));
+            Assert.Single(lines.Skip(next), l => l.Contains("機:01 頁:2共2"));
         }
     }
 }

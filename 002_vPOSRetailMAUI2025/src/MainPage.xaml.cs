@@ -26,13 +26,13 @@ namespace vPOSRetailMAUI2025
         }
 
         public void ResultBusCardTransaction(TransactionRecord Context) { 
-        
+            Dispatcher.Dispatch(() => nameEntry.Text = $"回應碼:{Context.RespCode} 授權碼:{Context.ApprovalCode}");
         }
 
         private void Print2_Clicked(object sender, EventArgs e)
         {
             // Each press opens a new link on COM2. The callback is a method of this page, so the
-            // result comes back to ResultBusCardTransaction, which currently ignores it.
+            // result comes back to ResultBusCardTransaction, which shows it in nameEntry.
             JaltaLioClass jaltaLioClass = new("COM2", ResultBusCardTransaction);
             jaltaLioClass.BusCardRefund(1234, "01");
                 

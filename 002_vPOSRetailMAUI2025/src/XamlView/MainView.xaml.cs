@@ -63,6 +63,7 @@ namespace vPOSRetailMAUI2025.XamlView
         [RelayCommand()]
         public void OnAddTestItem()
         {
+            DisplayItems.Add(new SaleItem());
         }
     }
 }

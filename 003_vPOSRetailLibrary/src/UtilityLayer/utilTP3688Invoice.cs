@@ -161,7 +161,7 @@ namespace vPOSRetailLibrary.UtilityLayer
                 ComputePages();
                 using var printer = new utilTP3688Printer(ComPortName, encode, Debug);
                 // 列印每頁商品清單
-                PrintTitle(printer);
+                PrintTitle(printer, 1);
                 for (int i = 0; i < PageLines.Length; i++)
                 {
                     // 列印商品明細
@@ -176,7 +176,7 @@ namespace vPOSRetailLibrary.UtilityLayer
                         // 列印換頁
                         printer.PrintInvoice();
                         // Each continued page repeats the header block after the page feed.
-                        PrintTitle(printer);
+                        PrintTitle(printer, i + 2);
                     }
                 }
                 //列印統計
@@ -223,6 +223,7 @@ namespace vPOSRetailLibrary.UtilityLayer
                 // 將item.PriceBytes加入到目前頁面
                 PageLinesAdd(CurrPageLine, item.PriceBytes);
             }
+            PageCount = PageLines.Length;
 
         }
 
@@ -255,7 +256,8 @@ namespace vPOSRetailLibrary.UtilityLayer
         /// 列印發票首列
         /// </summary>
         /// <param name="printer"></param>
-        private void PrintTitle(utilTP3688Printer printer)
+        /// <param name="Page">頁次</param>
+        private void PrintTitle(utilTP3688Printer printer, int Page)
         {
             // 列印公司名稱
             printer.PrintCenter(CmpyName);
@@ -271,7 +273,7 @@ namespace vPOSRetailLibrary.UtilityLayer
             {
                 temp[i] = 0x2D; //"-"
             }
-            byte[] DeviceText = ParentSys.TextToBytes("機:" + Device + " 頁:10共10", encode);
+            byte[] DeviceText = ParentSys.TextToBytes("機:" + Device + $" 頁:{Page}共{PageCount}", encode);
             // Centres the device text in the dash line; text longer than 24 bytes makes the copy
             // throw.
             Buffer.BlockCopy(DeviceText, 0, temp, 12 - DeviceText.Length / 2, DeviceText.Length);
