@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.Text;
-using Microsoft.Maui.Dispatching;
 using vPOSRetailMAUI2025;
 using vPOSRetailMAUI2025.Stubs;
 using Xunit;
@@ -28,11 +27,7 @@ namespace vPOSRetail.Tests
             _printer = Process.Start(Path.Combine(stubs, "printer.sh"))!;
             WaitFor(() => File.Exists("COM1"));
 
-            DispatcherProvider.SetCurrent(new StubDispatcher());
-            var mauiApp = MauiProgram.CreateMauiApp();
-            var app = (Application)mauiApp.Services.GetRequiredService<IApplication>();
-            app.Handler = new StubApplicationHandler(() => Terminated = true);
-            Window = (Window)((IApplication)app).CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+            Window = StubPlatform.Start(() => Terminated = true);
         }
 
         public MainPage Page => (MainPage)Window.Page!;
@@ -51,11 +46,8 @@ namespace vPOSRetail.Tests
         public static void Press(Element root, string text)
         {
             lock (StubDispatcher.Gate)
-                Tree(root).OfType<Button>().Single(b => b.Text == text).SendClicked();
+                StubPlatform.Tree(root).OfType<Button>().Single(b => b.Text == text).SendClicked();
         }
-
-        public static IEnumerable<Element> Tree(Element element) =>
-            new[] { element }.Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Tree));
 
         public void Dispose() => _printer.Kill(true);
     }

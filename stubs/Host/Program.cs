@@ -2,20 +2,12 @@
 // app's real window and presses its buttons. Each line read is a button's text, pressed on the top
 // page (a popup when one is shown, else the window's page); after each line, and after work that
 // another thread dispatched, it prints the window's size and the top page's texts.
-using Microsoft.Maui.Dispatching;
-using vPOSRetailMAUI2025;
 using vPOSRetailMAUI2025.Stubs;
+using static vPOSRetailMAUI2025.Stubs.StubPlatform;
 
-DispatcherProvider.SetCurrent(new StubDispatcher());
-var mauiApp = MauiProgram.CreateMauiApp();
-var app = (Application)mauiApp.Services.GetRequiredService<IApplication>();
-app.Handler = new StubApplicationHandler(() => Environment.Exit(0));
-var window = (Window)((IApplication)app).CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+var window = Start(() => Environment.Exit(0));
 
 Page Top() => window.Navigation.ModalStack.LastOrDefault() ?? window.Page!;
-
-IEnumerable<Element> Tree(Element element) =>
-    new[] { element }.Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Tree));
 
 void Show()
 {

@@ -1,11 +1,28 @@
-// Stand-in for the MAUI platform's UI thread and application handler, which this machine lacks
-// (no MAUI workload, no screen). One lock stands for the UI thread: what is dispatched, and each
+// Stand-in for the MAUI platform (no MAUI workload, no screen here): its part of a start, its UI
+// thread and the application's handler. One lock stands for the UI thread: what is dispatched, and each
 // timer tick, runs while holding it. Shared by the console host and the tests.
 using Microsoft.Maui;
 using Microsoft.Maui.Dispatching;
 
 namespace vPOSRetailMAUI2025.Stubs
 {
+    public static class StubPlatform
+    {
+        /// <summary>The platform's part of a start: the dispatcher, the app from MauiProgram with its handler, and its window.</summary>
+        public static Window Start(Action terminate)
+        {
+            DispatcherProvider.SetCurrent(new StubDispatcher());
+            var mauiApp = MauiProgram.CreateMauiApp();
+            var app = (Application)mauiApp.Services.GetRequiredService<IApplication>();
+            app.Handler = new StubApplicationHandler(terminate);
+            return (Window)((IApplication)app).CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+        }
+
+        /// <summary>An element and all that it shows.</summary>
+        public static IEnumerable<Element> Tree(Element element) =>
+            new[] { element }.Concat(((IVisualTreeElement)element).GetVisualChildren().OfType<Element>().SelectMany(Tree));
+    }
+
     public class StubDispatcher : IDispatcher, IDispatcherProvider
     {
         public static readonly object Gate = new();
