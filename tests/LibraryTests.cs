@@ -24,7 +24,7 @@ namespace vPOSRetail.Tests
         [Fact]
         public void FieldsKeepTheirPlacesThroughTheRecord()
         {
-            var record = new TransactionRecord { TransType = "01", HostID = "02", InvoiceNo = "000123", TransAmt = "150", RespCode = "0000", StoreID = "S1", Reserved = "END" };
+            var record = new TransactionRecord { TransType = "01", HostID = "02", InvoiceNo = "000123", TransAmt = "15000", RespCode = "0000", StoreID = "S1", Reserved = "END" };
             string text = record.ToString();
 
             Assert.Equal(400, text.Length);
@@ -32,6 +32,7 @@ namespace vPOSRetail.Tests
             var back = TransactionRecord.FromString(text);
             Assert.Equal(("01", "02", "000123", "       15000", "0000", "S1", "END"),
                 (back.TransType, back.HostID, back.InvoiceNo, back.TransAmt, back.RespCode, back.StoreID, back.Reserved));
+            Assert.Equal(text, back.ToString());
         }
 
         [Fact]
@@ -61,6 +62,7 @@ namespace vPOSRetail.Tests
             var record = new TransactionRecord();
             record.SetTransAmt(12.345m);
             Assert.Equal("000000001235", record.TransAmt);
+            Assert.Equal("000000001235", Encoding.ASCII.GetString(record.ToByteArray(), 33, 12));
         }
     }
 }

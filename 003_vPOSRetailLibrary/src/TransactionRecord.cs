@@ -152,10 +152,9 @@ namespace vPOSRetailLibrary
             sb.Append(PadRight(InvoiceNo, L3_InvoiceNo));
             sb.Append(PadRight(CardNo, L4_CardNo));
             sb.Append(PadRight(CardExpDate, L5_CardExpDate));
-            // TransAmt is taken as whole units and two zeros are appended for cents, e.g. "150"
-            // becomes "15000" padded left with spaces to 12. SetTransAmt already produces cents,
-            // so using it here would multiply the amount by 100 again.
-            sb.Append(PadLeft($"{TransAmt}00", L6_TransAmt));
+            // TransAmt holds cents, as SetTransAmt and FromString give it, e.g. "15000" is padded
+            // left with spaces to 12.
+            sb.Append(PadLeft(TransAmt, L6_TransAmt));
             sb.Append(PadRight(TransDate, L7_TransDate));
             sb.Append(PadRight(TransTime, L8_TransTime));
             sb.Append(PadRight(ApprovalCode, L9_ApprovalCode));
@@ -251,9 +250,7 @@ namespace vPOSRetailLibrary
             t.InvoiceNo = Slice(record, ref index, L3_InvoiceNo);
             t.CardNo = Slice(record, ref index, L4_CardNo);
             t.CardExpDate = Slice(record, ref index, L5_CardExpDate);
-            // On read TransAmt keeps the full 12-character cents value with leading spaces, unlike
-            // the whole-unit value ToString expects, so a parsed record re-serialised would gain
-            // two extra zeros.
+            // On read TransAmt keeps the full 12-character cents value with leading spaces.
             t.TransAmt = Slice(record, ref index, L6_TransAmt);
             t.TransDate = Slice(record, ref index, L7_TransDate);
             t.TransTime = Slice(record, ref index, L8_TransTime);

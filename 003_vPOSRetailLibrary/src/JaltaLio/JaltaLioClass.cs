@@ -50,7 +50,7 @@ namespace vPOSRetailLibrary.JaltaLio
             {
                 TransType = "01",
                 HostID = "01",
-                TransAmt = TransAmt.ToString(),
+                TransAmt = TransAmt + "00",
                 StoreID = StoreID
             };
             // IN.DAT is overwritten each call, so only one transaction may be in flight at a time.
@@ -65,7 +65,7 @@ namespace vPOSRetailLibrary.JaltaLio
             {
                 TransType = "02",
                 HostID = "01",
-                TransAmt = TransAmt.ToString(),
+                TransAmt = TransAmt + "00",
                 StoreID = StoreID
             };
             transactionRecord.SaveFile(INDATFullFileName);
