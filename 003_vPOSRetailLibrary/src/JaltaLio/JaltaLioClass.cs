@@ -88,8 +88,10 @@ namespace vPOSRetailLibrary.JaltaLio
 
             // Exited fires on a thread-pool thread, so the completion delegate runs off the
             // caller's thread.
-            process.Exited += (s, e) => CompleteTransaction();
+            process.Exited += (s, e) => { process.Dispose(); CompleteTransaction(); };
 
+            // The last transaction's OUT.DAT goes first, so that only this run's answer is read.
+            File.Delete(OUTDATFullFileName);
             // Start returns immediately; callers learn the result through IsComplete and the
             // delegate.
             process.Start();
@@ -122,9 +124,16 @@ namespace vPOSRetailLibrary.JaltaLio
                 File.Copy(OUTDATFullFileName, OutFileName, true);
             }
 
-            // Read even when OUT.DAT is absent, in which case this throws on the event thread and
-            // the delegate is not called.
-            var transactionRecord = TransactionRecord.FromPath(OUTDATFullFileName);
+            // Without a readable OUT.DAT the bridge gave no answer, and the delegate is not called.
+            TransactionRecord transactionRecord;
+            try
+            {
+                transactionRecord = TransactionRecord.FromPath(OUTDATFullFileName);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             if (delegateCompleteTransaction != null)
             {
                 delegateCompleteTransaction(transactionRecord);
