@@ -75,8 +75,8 @@ namespace vPOSRetailLibrary.UtilityLayer
             var ItemNameBytes = ParentSys.TextToBytes(ItemName, encode);
             var QtyBytes = ParentSys.TextToBytes("x" + Qty.ToString(), encode);
             var PriceBytes = ParentSys.TextToBytes(" $" + Price.ToString() + "T", encode);
-            // SubTotal accumulates quantities and Amount accumulates unit prices without
-            // multiplying by quantity.
+            // Price is the whole line's price (the app passes x3 at 3000), so SubTotal
+            // accumulates quantities and Amount the line prices.
             SubTotal += Qty;
             Amount += Price;
             // 將QtyByte轉換為長度為3的byte陣列，若長度小於3則前方補空白
@@ -204,7 +204,7 @@ namespace vPOSRetailLibrary.UtilityLayer
         public void ComputePages()
         {
             // 依每頁最多15列，每欄24個字進行分頁
-            PageLines = new byte[1][][];
+            PageLines = new byte[][][] { new byte[0][] };
             for (int i = 0; i < InvoiceItems.Count; i++)
             {
                 var item = InvoiceItems[i];
