@@ -208,8 +208,6 @@ namespace vPOSRetailLibrary.UtilityLayer
             for (int i = 0; i < InvoiceItems.Count; i++)
             {
                 var item = InvoiceItems[i];
-                if (PageLines[PageLines.Length - 1] == null)
-                    PageLines[PageLines.Length - 1] = new byte[0][];
                 // CurrPageLine is a local copy; PageLinesAdd writes the resized array back into
                 // PageLines.
                 byte[][] CurrPageLine = PageLines[PageLines.Length - 1];
