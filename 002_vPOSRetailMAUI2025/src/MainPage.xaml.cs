@@ -29,7 +29,7 @@ namespace vPOSRetailMAUI2025
             Dispatcher.Dispatch(() => nameEntry.Text = $"回應碼:{Context.RespCode} 授權碼:{Context.ApprovalCode}");
         }
 
-        private void Print2_Clicked(object sender, EventArgs e)
+        private void Refund_Clicked(object sender, EventArgs e)
         {
             // Each press opens a new link on COM2. The callback is a method of this page, so the
             // result comes back to ResultBusCardTransaction, which shows it in nameEntry.
@@ -38,7 +38,7 @@ namespace vPOSRetailMAUI2025
                 
         }
 
-        private void Print1_Clicked(object sender, EventArgs e)
+        private void Sale_Clicked(object sender, EventArgs e)
         {
             JaltaLioClass jaltaLioClass = new("COM2", ResultBusCardTransaction);
             jaltaLioClass.BusCardSale(2345, "01");
@@ -82,13 +82,13 @@ namespace vPOSRetailMAUI2025
             }
         }
 
-        private void Print3_Clicked(object sender, EventArgs e)
+        private void Bigger_Clicked(object sender, EventArgs e)
         {
 
             WeakReferenceMessenger.Default.Send(new TextMessage("Hello MainWindow"));
         }
 
-        private void Print4_Clicked(object sender, EventArgs e)
+        private void Smaller_Clicked(object sender, EventArgs e)
         {
             // An empty text asks the main window to shrink, while any other text asks it to grow.
             WeakReferenceMessenger.Default.Send(new TextMessage(""));
