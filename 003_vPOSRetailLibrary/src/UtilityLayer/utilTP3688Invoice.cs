@@ -17,7 +17,7 @@ namespace vPOSRetailLibrary.UtilityLayer
         private string ComPortName { get; set; } = default!;
 
         private string CmpyName { get; set; } = default!;
-        private string TexID { get; set; } = default!;
+        private string TaxID { get; set; } = default!;
         private string Address { get; set; } = default!;
         private string Tel { get; set; } = default!;
         private DateTime InvoiceTime { get; set; } = DateTime.Now;
@@ -26,7 +26,7 @@ namespace vPOSRetailLibrary.UtilityLayer
         private Collection<InvoiceItem> InvoiceItems { get; set; } = new Collection<InvoiceItem>();
         private byte[][][] PageLines = new byte[1][][];
 
-        private int SubTotal { get; set; } = default!;
+        private int TotalQty { get; set; } = default!;
         private int Amount { get; set; } = default!;
         private int Discount { get; set; } = default!;
 
@@ -35,7 +35,7 @@ namespace vPOSRetailLibrary.UtilityLayer
 
         public utilTP3688Invoice(string ComPortName,
             string CmpyName,
-            string TexID,
+            string TaxID,
             string Address,
             string Tel,
             DateTime InvoiceTime,
@@ -48,7 +48,7 @@ namespace vPOSRetailLibrary.UtilityLayer
             this.ComPortName = ComPortName;
 
             this.CmpyName = CmpyName;
-            this.TexID = TexID;
+            this.TaxID = TaxID;
             this.Address = Address;
             this.Tel = Tel;
             this.InvoiceTime = InvoiceTime;
@@ -75,9 +75,9 @@ namespace vPOSRetailLibrary.UtilityLayer
             var ItemNameBytes = ParentSys.TextToBytes(ItemName, encode);
             var QtyBytes = ParentSys.TextToBytes("x" + Qty.ToString(), encode);
             var PriceBytes = ParentSys.TextToBytes(" $" + Price.ToString() + "T", encode);
-            // Price is the whole line's price (the app passes x3 at 3000), so SubTotal
+            // Price is the whole line's price (the app passes x3 at 3000), so TotalQty
             // accumulates quantities and Amount the line prices.
-            SubTotal += Qty;
+            TotalQty += Qty;
             Amount += Price;
             // 將QtyByte轉換為長度為3的byte陣列，若長度小於3則前方補空白
             // 0x20代表空白
@@ -120,7 +120,7 @@ namespace vPOSRetailLibrary.UtilityLayer
                 }
                 Buffer.BlockCopy(QtyBytes, 0, tempBytes2, 24 - QtyBytes.Length - PriceBytes.Length, QtyBytes.Length);
                 Buffer.BlockCopy(PriceBytes, 0, tempBytes2, 24 - PriceBytes.Length, PriceBytes.Length);
-                item.PriceBytes = new byte[][] { ItemNameBytes, tempBytes2 };
+                item.LineBytes = new byte[][] { ItemNameBytes, tempBytes2 };
                 PrintItemCount += 2;
             }
             else
@@ -138,7 +138,7 @@ namespace vPOSRetailLibrary.UtilityLayer
                 Buffer.BlockCopy(QtyBytes, 0, tempBytes, 24 - QtyBytes.Length - PriceBytes.Length, QtyBytes.Length);
                 Buffer.BlockCopy(PriceBytes, 0, tempBytes, 24 - PriceBytes.Length, PriceBytes.Length);
 
-                item.PriceBytes = new byte[][] { tempBytes };
+                item.LineBytes = new byte[][] { tempBytes };
                 PrintItemCount++;
 
             }
@@ -183,7 +183,7 @@ namespace vPOSRetailLibrary.UtilityLayer
                 printer.Print("-".PadLeft(24, '-'));
                 printer.Print("交易小計:", $"${Amount}T");
                 printer.Print("折扣:", $"${Discount}T");
-                printer.Print($"合計{SubTotal}項:", $"${Amount}T");
+                printer.Print($"合計{TotalQty}項:", $"${Amount}T");
                 printer.Print("信用卡:", $"${Amount}T");
                 printer.Print("卡號:", $"1234");
                 // 列印空白
@@ -212,14 +212,14 @@ namespace vPOSRetailLibrary.UtilityLayer
                 // PageLines.
                 byte[][] CurrPageLine = PageLines[PageLines.Length - 1];
                 // 最後一項需預留空間給最後一頁統計用
-                if (i == InvoiceItems.Count - 1 && CurrPageLine.Length + item.PriceBytes.Length > 9)
+                if (i == InvoiceItems.Count - 1 && CurrPageLine.Length + item.LineBytes.Length > 9)
                 {
                     // 分頁
                     Array.Resize(ref PageLines, PageLines.Length + 1);
                     CurrPageLine = PageLines[PageLines.Length - 1] = new byte[0][];
                 }
-                // 將item.PriceBytes加入到目前頁面
-                PageLinesAdd(CurrPageLine, item.PriceBytes);
+                // 將item.LineBytes加入到目前頁面
+                PageLinesAdd(CurrPageLine, item.LineBytes);
             }
             PageCount = PageLines.Length;
 
@@ -259,7 +259,7 @@ namespace vPOSRetailLibrary.UtilityLayer
         {
             // 列印公司名稱
             printer.PrintCenter(CmpyName);
-            printer.PrintCenter(TexID);
+            printer.PrintCenter(TaxID);
             printer.PrintCenter(Address);
             printer.PrintCenter(Tel);
             printer.PrintCenter("");
@@ -286,7 +286,7 @@ namespace vPOSRetailLibrary.UtilityLayer
             public string ItemName { get; set; } = default!;
             public int Qty { get; set; } = default!;
             public int Price { get; set; } = default!;
-            public byte[][] PriceBytes { get; set; } = default!;
+            public byte[][] LineBytes { get; set; } = default!;
         }
     }
 }
