@@ -79,7 +79,7 @@ namespace JalmeRel
                 if ((Value == null) || Convert.IsDBNull(Value))
                     return Default;
                 else
-                    return (Int32.Parse(Value.ToString().ToString()));
+                    return (Int32.Parse(Value.ToString()));
             } catch {
                 return Default;
             }
@@ -92,7 +92,7 @@ namespace JalmeRel
                 if ((Value == null) || Convert.IsDBNull(Value))
                     return Default;
                 else
-                    return (Int64.Parse(Value.ToString().ToString()));
+                    return (Int64.Parse(Value.ToString()));
             }
             catch
             {
@@ -247,9 +247,8 @@ namespace JalmeRel
             }            
             else 
             { 
-                char[] charArrayData = text.ToCharArray(); 
                 // A null encoding throws here, because only the text is checked for null.
-                return encoding.GetBytes(charArrayData); 
+                return encoding.GetBytes(text); 
             }
         }
     }

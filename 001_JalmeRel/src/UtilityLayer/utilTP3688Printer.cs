@@ -57,7 +57,7 @@ namespace JalmeRel.UtilityLayer
             }
             else { 
                 // The file is reopened for every write so that each command is flushed at once.
-                using (var fs = new System.IO.FileStream(DebugPath, System.IO.FileMode.Append)) { 
+                using (var fs = new FileStream(DebugPath, FileMode.Append)) { 
                     fs.Write(buffer, offset, count);
                 }
             }
@@ -92,7 +92,7 @@ namespace JalmeRel.UtilityLayer
                 // 2 Byte可以打一個中文字, 一行能列印12個中文字
                 byte[] dataToPrinterWithPadding = new byte[LPaddingWord + dataToPrinter.Length];
                 for (int i = 0; i < LPaddingWord; i++) {
-                    dataToPrinterWithPadding[i] = (byte)0x20;
+                    dataToPrinterWithPadding[i] = 0x20;
                 }
                 dataToPrinter.CopyTo(dataToPrinterWithPadding, LPaddingWord);
                 Print(dataToPrinterWithPadding);
@@ -118,7 +118,7 @@ namespace JalmeRel.UtilityLayer
             }            
             Buffer.BlockCopy(ldataToPrinter, 0, dataToPrinterWithPadding, 0, ldataToPrinter.Length);
             for (int i = 0; i < PaddingBytes; i++) {
-                dataToPrinterWithPadding[ldataToPrinter.Length + i] = (byte)0x20;
+                dataToPrinterWithPadding[ldataToPrinter.Length + i] = 0x20;
             }
             Buffer.BlockCopy(rdataToPrinter, 0, dataToPrinterWithPadding, ldataToPrinter.Length + PaddingBytes, rdataToPrinter.Length);
             Print(dataToPrinterWithPadding);
