@@ -213,10 +213,9 @@ namespace vPOSRetailLibrary
             if (data.Length != 400)
                 throw new ArgumentException($"資料長度不符：{data.Length}（預期 400）");
 
-            string record = default;
             // Decoding as UTF-8 can shrink multi-byte sequences, so the decoded string may fail
             // FromString's 400-character check even though the byte array was 400 long.
-            record = Encoding.UTF8.GetString(data);
+            string record = Encoding.UTF8.GetString(data);
             return FromString(record);
         }
         /// <summary>

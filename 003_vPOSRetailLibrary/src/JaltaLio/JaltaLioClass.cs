@@ -35,9 +35,9 @@ namespace vPOSRetailLibrary.JaltaLio
                 Directory.CreateDirectory(CTBCPath);
             // The bridge executable is copied from the application folder only once; an existing
             // copy is kept.
-            var s = AppDomain.CurrentDomain.BaseDirectory + "\\JaltaLio\\CTBC\\" + ECRApiFileName;
+            var ECRApiSourceFileName = AppDomain.CurrentDomain.BaseDirectory + "\\JaltaLio\\CTBC\\" + ECRApiFileName;
             if (!File.Exists(ECRApiFullFileName))
-                File.Copy(s, ECRApiFullFileName);
+                File.Copy(ECRApiSourceFileName, ECRApiFullFileName);
             // ECR.DAT is rewritten on every construction with the port number taken from the COM
             // name, e.g. "COM3" gives "3".
             File.WriteAllText(Path.Combine(CTBCPath, ECRDATFileName), $"{this.ComPortName.ToUpper().Replace("COM", "")}\r\n90\r\n9600\r\n7ES1\r\n3");
@@ -113,14 +113,14 @@ namespace vPOSRetailLibrary.JaltaLio
             {
                 // Archive names use second resolution; two transactions in the same second
                 // overwrite each other's copies.
-                string InFileName = todayFolder + "IN_" + $"{nowTime.ToString("HHmmss")}" + ".DAT";
+                string InFileName = todayFolder + "IN_" + nowTime.ToString("HHmmss") + ".DAT";
                 File.Copy(INDATFullFileName, InFileName, true);
             }
 
             // Copy Out Data
             if (File.Exists(OUTDATFullFileName))
             {
-                string OutFileName = todayFolder + "OUT_" + $"{nowTime.ToString("HHmmss")}" + ".DAT";
+                string OutFileName = todayFolder + "OUT_" + nowTime.ToString("HHmmss") + ".DAT";
                 File.Copy(OUTDATFullFileName, OutFileName, true);
             }
 

@@ -185,7 +185,7 @@ namespace vPOSRetailLibrary.UtilityLayer
                 printer.Print("折扣:", $"${Discount}T");
                 printer.Print($"合計{TotalQty}項:", $"${Amount}T");
                 printer.Print("信用卡:", $"${Amount}T");
-                printer.Print("卡號:", $"1234");
+                printer.Print("卡號:", "1234");
                 // 列印空白
                 printer.Print("--------以下空白--------");
                 // 列印換頁
